@@ -1,0 +1,15 @@
+/*
+ * Eight-byte value laid out natively. Pin passes its address to a native routine.
+ */
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Size = 8)]
+internal struct PinnedHandle
+{
+    private long _value;
+
+    public static unsafe void Pin(PinnedHandle* handle)
+    {
+        Module1.fix(handle);
+    }
+}

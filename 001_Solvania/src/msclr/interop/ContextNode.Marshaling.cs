@@ -28,6 +28,13 @@ namespace msclr.interop
     {
         private unsafe sbyte* _ptr;
 
+        public unsafe AnsiStringContext(sbyte** to_object, string from_object)
+        {
+            _ptr = (sbyte*)Marshal.StringToHGlobalAnsi(from_object).ToPointer();
+            *to_object = _ptr;
+            GC.KeepAlive(this);
+        }
+
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // The buffer is released whatever the disposing flag is, so the same path serves both

@@ -1,0 +1,13 @@
+/*
+ * The example plug-in: it runs each job of the library on the CAD host stand-in in stubs/, with
+ * the user's answers to the host's prompts read from standard input.
+ */
+using System;
+
+internal static class Program
+{
+    private static void Main()
+    {
+        InteropJob.Run();
+    }
+}

@@ -19,7 +19,7 @@ internal struct HINSTANCE__
     public int unused;
 }
 
-internal struct IUnknown
+public struct IUnknown
 {
     public System.IntPtr lpVtbl;
 }

@@ -675,7 +675,7 @@ namespace Solvania.Renvevel.ApplicationServices {
   /// and then null the field, so whichever runs first does the closing and later calls find null
   /// and skip it.
   /// </summary>
-  internal class ConfigurationSectionOnRegistry : IConfigurationSection {
+  internal partial class ConfigurationSectionOnRegistry : IConfigurationSection {
     private unsafe HKEY__* m_hKey;
 
     /// <summary>

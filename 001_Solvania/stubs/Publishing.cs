@@ -11,26 +11,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
-internal struct GcDbDatabase
-{
-    public GcRxObject m_rx;
-}
-
-internal struct GcDbLayerTableRecord
-{
-    public GcRxObject m_rx;
-}
-
-internal struct GcDbLayout
-{
-    public GcRxObject m_rx;
-}
-
-internal struct GcDbEntity
-{
-    public GcRxObject m_rx;
-}
-
 internal struct GcPlDSDData
 {
     public GcRxObject m_rx;
@@ -61,13 +41,13 @@ internal unsafe struct GcDMMSheetReactorInfo
     public int m_plotPaperUnit;
     public int m_plotType;
     public GcPlPlotLogger* m_plotLogger;
-    public GcDbDatabase* m_database;
-    public GcDbLayout* m_layout;
+    public PublishHost.GcDbDatabase* m_database;
+    public PublishHost.GcDbLayout* m_layout;
 }
 
 internal unsafe struct GcDMMEntityReactorInfo
 {
-    public GcDbEntity* m_entity;
+    public PublishHost.GcDbEntity* m_entity;
     public GcPlPlotLogger* m_plotLogger;
     public byte m_cancelled;
     public char* m_uniqueId;
@@ -163,9 +143,30 @@ internal static unsafe partial class Module1
 /// </summary>
 internal static unsafe class PublishHost
 {
+    // The drawing's objects, kept here so that they meet no other part of the stand-in.
+    internal struct GcDbDatabase
+    {
+        public GcRxObject m_rx;
+    }
+
+    internal struct GcDbLayerTableRecord
+    {
+        public GcRxObject m_rx;
+    }
+
+    internal struct GcDbLayout
+    {
+        public GcRxObject m_rx;
+    }
+
+    internal struct GcDbEntity
+    {
+        public GcRxObject m_rx;
+    }
+
     private sealed class Layout
     {
-        public GcDbLayout* m_id;
+        public PublishHost.GcDbLayout* m_id;
         public int m_rotation;
         public int m_paperUnit;
         public int m_plotType;

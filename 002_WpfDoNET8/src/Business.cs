@@ -566,7 +566,7 @@ namespace WpfDoNET8
         /// Blocks until the dialog closes and returns its _nSel. A null wnd gives an ownerless
         /// dialog.
         /// </summary>
-        public static TipRes Tip(string tip, TipType tipType, Window wnd)
+        public static TipRes Tip(string tip, TipType tipType, Window wnd = null)
         {
             TipScreen tipScreen = new TipScreen(tip, tipType);
             tipScreen.Owner = wnd;

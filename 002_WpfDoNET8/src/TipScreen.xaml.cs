@@ -1,7 +1,7 @@
 /*
  * Prompt dialog whose buttons and labels depend on TipType, and which records in _nSel the button
- * used to close it. _nSel starts as TipRes.none and is set just before Close, by the Enter key or
- * by one of the three buttons. Closing the window any other way leaves it at none.
+ * used to close it. _nSel starts as TipRes.clkNone and is set just before Close, by the Enter key or
+ * by one of the three buttons. Closing the window any other way leaves it at clkNone.
  */
 using System.Windows;
 using System.Windows.Input;
@@ -23,7 +23,7 @@ namespace WpfDoNET8
             Title = "Tip";
             textBlock_tip.Text = warnning;
             _tipType = tipType;
-            _nSel = TipRes.none;
+            _nSel = TipRes.clkNone;
             BtnOk.Content = Business.GetResourceString("IDS_BTN_OK");
 
             // Tip_CloseContinueRetry relabels OK as retry and shows the third button beside

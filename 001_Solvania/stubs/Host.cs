@@ -22,7 +22,7 @@ internal struct GcRxObject
     public int m_refs;
 }
 
-internal static unsafe class Host
+internal static unsafe partial class Host
 {
     /// <summary>
     /// Allocates a zeroed host object of type T holding one reference.

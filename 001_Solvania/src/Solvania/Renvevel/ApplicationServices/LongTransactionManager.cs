@@ -17,6 +17,11 @@ namespace Solvania.Renvevel.ApplicationServices
     [WrapperAttribute("AcApLongTransactionManager")]
     public sealed class LongTransactionManager : RXObject
     {
+        private LongTransactionManager(IntPtr unmanagedPointer, bool autoDelete)
+            : base(unmanagedPointer, autoDelete)
+        {
+        }
+
         /// <summary>
         /// Reinterprets the wrapped handle as the native manager pointer with no check, so a zero
         /// handle yields a null pointer.

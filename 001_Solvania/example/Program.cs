@@ -3,11 +3,15 @@
  * the user's answers to the host's prompts read from standard input.
  */
 using System;
+using Solvania.Renvevel.ApplicationServices;
 
 internal static class Program
 {
     private static void Main()
     {
         InteropJob.Run();
+        Document doc = DocumentJob.Run();
+        RecentDocumentsJob.Run();
+        PublishingJob.Run();
     }
 }

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using Solvania.Renvevel.ApplicationServices;
+using Solvania.Renvevel.EditorInput;
 
 internal struct GcDbDatabase
 {
@@ -70,26 +71,38 @@ internal static unsafe partial class Host
     }
 
     /// <summary>
-    /// Reads one command line and runs it: a line in parentheses is a Lisp expression, a name
-    /// the host does not know is reported as unknown.
+    /// Reads one command line and runs it, leaving the quiescent state while it runs; commands
+    /// that it queued run after it.
     /// </summary>
     internal static void RunCommand(IntPtr doc)
     {
         string line = ReadLine("Command: ");
         if (string.IsNullOrWhiteSpace(line))
             return;
+        ReportInputContext(GsInputContextTypes.leavingQuiescentState, EventArgs.Empty);
+        RunCommandLine(doc, line);
+        RunQueuedCommands(doc);
+        ReportInputContext(GsInputContextTypes.enteredQuiescentState, EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// Runs a command line: a line in parentheses is a Lisp expression, a name the host does not
+    /// know is reported as unknown. Returns whether a command ran to its end.
+    /// </summary>
+    internal static bool RunCommandLine(IntPtr doc, string line)
+    {
         line = line.Trim();
         if (line.StartsWith("("))
         {
             ReportDocumentEvent(doc, 128, new LispWillStartEventArgs(line));
             ReportDocumentEvent(doc, line.EndsWith(")") ? 512 : 64, EventArgs.Empty);
-            return;
+            return false;
         }
         string name = line.ToUpperInvariant();
         if (!Commands.TryGetValue(name, out Action command))
         {
             ReportDocumentEvent(doc, 32, new UnknownCommandEventArgs(name));
-            return;
+            return false;
         }
         var args = new CommandEventArgs(name);
         ReportDocumentEvent(doc, 16, args);
@@ -97,6 +110,7 @@ internal static unsafe partial class Host
         {
             command();
             ReportDocumentEvent(doc, 8, args);
+            return true;
         }
         catch (OperationCanceledException)
         {
@@ -106,6 +120,12 @@ internal static unsafe partial class Host
         {
             ReportDocumentEvent(doc, 2, args);
         }
+        return false;
+    }
+
+    internal static bool HasDocument()
+    {
+        return s_current != null;
     }
 
     /// <summary>

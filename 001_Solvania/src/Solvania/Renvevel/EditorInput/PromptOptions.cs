@@ -309,7 +309,7 @@ public sealed class PromptAngleOptions : PromptDoubleOptions
 }
 
 /// <summary>
-/// An entity picked by a point on it; an empty answer ends in Error unless AllowNone.
+/// An entity picked by a point on it; an empty answer is asked again unless AllowNone.
 /// </summary>
 public sealed class PromptEntityOptions : PromptOptions
 {

@@ -11,6 +11,7 @@ internal static class Program
     {
         InteropJob.Run();
         Document doc = DocumentJob.Run();
+        EditorJob.Run(doc);
         RecentDocumentsJob.Run();
         PublishingJob.Run();
     }

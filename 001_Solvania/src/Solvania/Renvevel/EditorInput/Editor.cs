@@ -274,14 +274,14 @@ namespace Solvania.Renvevel.EditorInput
             return new EditorUserInteraction(this, modalForm);
         }
 
-        public EditorUserInteraction StartUserInteraction(System.Windows.Window window)
-        {
-            return new EditorUserInteraction(this, window);
-        }
-
         public EditorUserInteraction StartUserInteraction(IntPtr hwnd)
         {
             return new EditorUserInteraction(this, hwnd);
+        }
+
+        public EditorUserInteraction StartUserInteraction(System.Windows.Window window)
+        {
+            return new EditorUserInteraction(this, window);
         }
 
         // File management methods

@@ -1,6 +1,7 @@
 /*
  * Lets the user work in the drawing while a modal window of a plug-in is open: the host hides the
- * window and takes input for the editor until End (or Dispose) shows the window again.
+ * window and takes input for the editor until End (or Dispose) shows the window again. The
+ * handle constructor comes first: a runtime without WPF resolves it before it meets the Window one.
  */
 using System;
 using System.Windows.Forms;
@@ -14,6 +15,13 @@ public sealed class EditorUserInteraction : IDisposable
     private readonly Editor m_editor;
     private IntPtr m_hwnd;
 
+    internal unsafe EditorUserInteraction(Editor editor, IntPtr hwnd)
+    {
+        m_editor = editor;
+        m_hwnd = hwnd;
+        Interop.Check(Module1.gcedStartUserInteraction((HWND__*)hwnd));
+    }
+
     internal EditorUserInteraction(Editor editor, Control modalForm)
         : this(editor, modalForm.Handle)
     {
@@ -22,13 +30,6 @@ public sealed class EditorUserInteraction : IDisposable
     internal EditorUserInteraction(Editor editor, System.Windows.Window window)
         : this(editor, new WindowInteropHelper(window).Handle)
     {
-    }
-
-    internal unsafe EditorUserInteraction(Editor editor, IntPtr hwnd)
-    {
-        m_editor = editor;
-        m_hwnd = hwnd;
-        Interop.Check(Module1.gcedStartUserInteraction((HWND__*)hwnd));
     }
 
     /// <summary>

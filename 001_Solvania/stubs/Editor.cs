@@ -89,7 +89,7 @@ internal static unsafe partial class Host
 
     private static readonly List<IntPtr> s_entityIds = new List<IntPtr>();
     private static readonly Dictionary<IntPtr, HostEntity> s_entities = new Dictionary<IntPtr, HostEntity>();
-    private static readonly List<IntPtr> s_inputContextReactors = new List<IntPtr>();
+    internal static readonly List<IntPtr> s_inputContextReactors = new List<IntPtr>();
     private static readonly Queue<string> s_pendingInput = new Queue<string>();
     private static readonly Queue<KeyValuePair<Func<int>, string[]>> s_queuedCommands = new Queue<KeyValuePair<Func<int>, string[]>>();
     internal static readonly HashSet<IntPtr> s_hiddenWindows = new HashSet<IntPtr>();

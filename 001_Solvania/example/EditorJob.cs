@@ -21,7 +21,7 @@ internal static class EditorJob
         Console.WriteLine("The drawing: a LINE from 0,0 to 10,0, a CIRCLE around 20,10, a block with a LINE from 0,20 to 10,20.");
 
         PromptPointOptionsEventHandler prompting = (s, e) => Console.WriteLine("[PromptingForPoint: " + e.Options.Message + "]");
-        PromptPointResultEventHandler prompted = (s, e) => Console.WriteLine("[PromptedForPoint: " + e.Result.Status + "]");
+        PromptPointResultEventHandler prompted = (s, e) => Console.WriteLine("[PromptedForPoint: " + e.Result.Status + " " + e.Result.Value + "]");
         ed.PromptingForPoint += prompting;
         ed.PromptedForPoint += prompted;
         PromptPointResult point = ed.GetPoint("Pick a point: ");
@@ -32,7 +32,9 @@ internal static class EditorJob
         PromptPointResult corner = ed.GetCorner("Other corner: ", point.Value);
         Console.WriteLine("GetCorner: " + corner.Status + " " + corner.Value);
         var integer = new PromptIntegerOptions("How many copies: ") { LowerLimit = 1, UpperLimit = 10, DefaultValue = 2, UseDefaultValue = true };
-        PromptIntegerResult count = ed.GetInteger(integer);
+        PromptIntegerResult count;
+        while ((count = ed.GetInteger(integer)).Status == PromptStatus.Error)
+            Console.WriteLine("GetInteger refused the answer; 1 to 10, please.");
         Console.WriteLine("GetInteger: " + count.Status + " " + count.Value);
         PromptDoubleResult scale = ed.GetDouble(new PromptDoubleOptions("Scale: ") { AllowNegative = false, AllowZero = false });
         Console.WriteLine("GetDouble: " + scale.Status + " " + scale.Value);

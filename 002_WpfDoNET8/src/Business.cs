@@ -219,7 +219,9 @@ namespace WpfDoNET8
                 String setupPath = (String)Application.Current.Resources["SETUP_PATH"];
 
                 string path = setupPath + "\\Config.xaml";
-                ResourceDictionary rs = (ResourceDictionary)XamlReader.Load(File.OpenRead(path));
+                ResourceDictionary rs;
+                using (FileStream stream = File.OpenRead(path))
+                    rs = (ResourceDictionary)XamlReader.Load(stream);
 
                 rs["SETUP_CLASSIC"] = Application.Current.Resources["SETUP_CLASSIC"];
                 rs["Config_TZ_Check"] = Globals.TianZheng ? "1" : "0";
@@ -252,7 +254,7 @@ namespace WpfDoNET8
             string versi = ((string)Application.Current.Resources["MigrateCustomSettings_VERSION"]).ToUpper();
             string lang = ((string)Application.Current.Resources["RES_LANGUAGE"]).ToUpper();
             string name = ((string)Application.Current.Resources["SETUP_PRODUCTNAME"]).ToUpper();
-            versi.Replace('B', 'R');
+            versi = versi.Replace('B', 'R');
             Process[] processes = Process.GetProcessesByName(appName);
             int currentId = Process.GetCurrentProcess().Id;
             if (processes.Any())
@@ -269,11 +271,12 @@ namespace WpfDoNET8
                     string file = Path.Combine(directoryName, "Config.xaml");
                     if (File.Exists(file))
                     {
-                        ResourceDictionary rs = (ResourceDictionary)XamlReader.Load(File.OpenRead(file));
+                        using FileStream stream = File.OpenRead(file);
+                        ResourceDictionary rs = (ResourceDictionary)XamlReader.Load(stream);
                         string versiTemp = ((string)rs["MigrateCustomSettings_VERSION"]).ToUpper();
                         string langTemp = ((string)rs["RES_LANGUAGE"]).ToUpper();
                         string nameTemp = ((string)rs["SETUP_PRODUCTNAME"]).ToUpper();
-                        versiTemp.Replace('B', 'R');
+                        versiTemp = versiTemp.Replace('B', 'R');
                         // 已统一转为大写后使用CompareTo比较
                         // 0： 相等， < 0 ： str1比str2小，> 0：str1比str2大
                         // 要求版本号、语言版本和产品名称都必须一致，才进行关闭操作
@@ -336,8 +339,8 @@ namespace WpfDoNET8
                             }
                             else
                             {
-                                // The answer is kept, so the next pass tries terminating again.
-                                continue;
+                                // The answer is cleared, so the next pass prompts again.
+                                tipRes = TipRes.clkNone;
                             }
                         }
                         else if (tipRes == TipRes.clkCancel)
@@ -412,7 +415,8 @@ namespace WpfDoNET8
                 // A missing Config.xaml skips mode 1 without failing.
                 if (File.Exists(file))
                 {
-                    configDictionary = (ResourceDictionary)XamlReader.Load(File.OpenRead(file));
+                    using FileStream stream = File.OpenRead(file);
+                    configDictionary = (ResourceDictionary)XamlReader.Load(stream);
                     if (configDictionary != null)
                     {
                         int size = configDictionary.Count;

@@ -260,7 +260,7 @@ namespace WpfDoNET8 {
                             //确认卸载吗?
                             string str = Business.GetResourceString("IDS_INSTALL_STRING14");
                             var res = Business.Tip(str, TipType.Tip_Propt);
-                            if (res == TipRes.clkCancel)
+                            if (res != TipRes.clkOk)
                             {
                                 Shutdown();
                                 return;
@@ -268,6 +268,7 @@ namespace WpfDoNET8 {
 
                             Business.UninstallIndeed();
                             Shutdown();
+                            return;
                         }
                         else if (cmd.Equals("uninstallindeed"))
                         {
@@ -324,7 +325,7 @@ namespace WpfDoNET8 {
             if (System.IO.File.Exists(filePath))
             {
                 // 创建一个文件流，用于读取XAML文件
-                FileStream fs = File.OpenRead(filePath);
+                using FileStream fs = File.OpenRead(filePath);
 
                 // 使用XamlReader类来解析XAML文件
                 ResourceDictionary dict = (ResourceDictionary)System.Windows.Markup.XamlReader.Load(fs);
@@ -374,6 +375,7 @@ namespace WpfDoNET8 {
         {
             IntPtr hdc = GetDC(IntPtr.Zero);
             int dpiX = GetDeviceCaps(hdc, 88);
+            ReleaseDC(IntPtr.Zero, hdc);
 
             // Turns the device value into a percentage of 96: 96 gives 100, 120 gives 125, 144
             // gives 150.

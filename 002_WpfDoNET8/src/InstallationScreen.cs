@@ -136,6 +136,7 @@ namespace WpfDoNET8
                 UpdateProgressBarWidth();
                 if (this.progressBar.Value >= m_nTotalRange)
                 {
+                    timer.Stop();
                     this.progressBar.Value = m_nTotalRange;
                     // 更新进度条的宽度
                     UpdateProgressBarWidth();

@@ -98,11 +98,11 @@ namespace WpfDoNET8
                 case SelType.Uninstall:
                     {
                         string szInfo = (string)Business.GetResourceString("IDS_INSTALL_STRING14");
-                        // Only an explicit Cancel aborts; any other result removes the install and
-                        // exits without opening another window.
+                        // Only OK removes the install and exits without opening another window; any
+                        // other result, such as closing the prompt, aborts.
                         TipRes res = Business.Tip(szInfo, TipType.Tip_Propt, this);
 
-                        if (res == TipRes.clkCancel) return;
+                        if (res != TipRes.clkOk) return;
 
                         Business.UninstallIndeed();
                         Application.Current.Shutdown();

@@ -65,7 +65,7 @@ namespace WpfDoNET8
             StartUninstallThread();
         }
 
-        private void StartUninstallThread()
+        private async void StartUninstallThread()
         {
             if (Business.bDllSwitch)
             {
@@ -82,18 +82,18 @@ namespace WpfDoNET8
             }
             else
             {
-                // Without the engine, the bar steps to 30, 60 and 90 with one-second pauses on the
-                // UI thread, then the finish screen follows as in ShowFinishAndClose.
-                System.Threading.Thread.Sleep(1000);
+                // Without the engine, the bar steps to 30, 60 and 90 with one-second pauses that
+                // leave the UI thread free, then the finish screen follows as in ShowFinishAndClose.
+                await System.Threading.Tasks.Task.Delay(1000);
                 this.progressBar.Value = 30;
                 UpdateProgressBarWidth();
-                System.Threading.Thread.Sleep(1000);
+                await System.Threading.Tasks.Task.Delay(1000);
                 this.progressBar.Value = 60;
                 UpdateProgressBarWidth();
-                System.Threading.Thread.Sleep(1000);
+                await System.Threading.Tasks.Task.Delay(1000);
                 this.progressBar.Value = 90;
                 UpdateProgressBarWidth();
-                System.Threading.Thread.Sleep(1000);
+                await System.Threading.Tasks.Task.Delay(1000);
                 Rect uninstallScreen_LocationAndSize = this.RestoreBounds;
                 UninstallFinishScreen uninstallFinishScreen = new UninstallFinishScreen() { Left = uninstallScreen_LocationAndSize.Left, Top = uninstallScreen_LocationAndSize.Top };
                 this.Hide();
@@ -209,6 +209,7 @@ namespace WpfDoNET8
                     {
                         this.progressBar.Value = progress2;
                     });
+                    UpdateProgressBarWidth();
                     handled = true;
                     Rect uninstallScreen_LocationAndSize2 = this.RestoreBounds;
 

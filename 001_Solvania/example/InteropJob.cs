@@ -22,7 +22,7 @@ internal static unsafe class InteropJob
 
         PinnedHandle pinned;
         *(long*)&pinned = (long)GCHandle.ToIntPtr(GCHandle.Alloc(new byte[8], GCHandleType.Pinned));
-        PinnedHandle.Pin(&pinned);
+        PinnedHandle.Free(&pinned);
         ATL.NativeHandle native;
         *(long*)&native = (long)Marshal.AllocHGlobal(8);
         ATL.NativeHandle.Free(&native);

@@ -13,7 +13,7 @@ internal static unsafe partial class Module1
     /// <summary>
     /// Frees an ANSI buffer that AnsiStringContext allocated.
     /// </summary>
-    internal static void hcz(sbyte* ptr)
+    internal static void FreeAnsiString(sbyte* ptr)
     {
         Marshal.FreeHGlobal((IntPtr)ptr);
     }
@@ -21,7 +21,7 @@ internal static unsafe partial class Module1
     /// <summary>
     /// Releases the GCHandle held by a PinnedHandle and clears it.
     /// </summary>
-    internal static void fix(PinnedHandle* handle)
+    internal static void FreePinnedHandle(PinnedHandle* handle)
     {
         long* value = (long*)handle;
         if (*value != 0)
@@ -34,7 +34,7 @@ internal static unsafe partial class Module1
     /// <summary>
     /// Frees the native memory handle held by an ATL NativeHandle and clears it.
     /// </summary>
-    internal static void hck(ATL.NativeHandle* handle)
+    internal static void FreeNativeHandle(ATL.NativeHandle* handle)
     {
         long* value = (long*)handle;
         if (*value != 0)
@@ -48,7 +48,7 @@ internal static unsafe partial class Module1
     /// Gives the native window object of a window handle, making it on the first request; the
     /// same handle always gives the same object. A null handle has none.
     /// </summary>
-    internal static CWnd* hmg(HWND__* hWnd)
+    internal static CWnd* WindowFromHandle(HWND__* hWnd)
     {
         if (hWnd == null)
             return null;
@@ -68,7 +68,7 @@ internal static unsafe partial class Module1
     /// <summary>
     /// Empties the map of a RecentDocumentCollection.
     /// </summary>
-    internal static void fbf(std.sb* map)
+    internal static void ClearMap(std.tree* map)
     {
         if (map != null && map->m_entries != IntPtr.Zero)
             ((System.Collections.IDictionary)GCHandle.FromIntPtr(map->m_entries).Target).Clear();

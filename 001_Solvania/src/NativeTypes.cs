@@ -38,7 +38,7 @@ namespace std
     /// <summary>
     /// Tree base of the map below: it holds a GCHandle to the managed dictionary of its entries.
     /// </summary>
-    internal struct sb
+    internal struct tree
     {
         public System.IntPtr m_entries;
     }
@@ -46,8 +46,8 @@ namespace std
     /// <summary>
     /// The map that RecentDocumentCollection keeps from native recent documents to their wrappers.
     /// </summary>
-    internal struct mq
+    internal struct map
     {
-        public sb m_tree;
+        public tree m_tree;
     }
 }

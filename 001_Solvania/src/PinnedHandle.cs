@@ -1,5 +1,5 @@
 /*
- * Eight-byte value laid out natively. Pin passes its address to a native routine.
+ * Eight-byte value laid out natively. Free passes its address to a native routine.
  */
 using System.Runtime.InteropServices;
 
@@ -8,8 +8,8 @@ internal struct PinnedHandle
 {
     private long _value;
 
-    public static unsafe void Pin(PinnedHandle* handle)
+    public static unsafe void Free(PinnedHandle* handle)
     {
-        Module1.fix(handle);
+        Module1.FreePinnedHandle(handle);
     }
 }

@@ -28,7 +28,7 @@ public unsafe class InteropTests
     {
         PinnedHandle pinned;
         *(long*)&pinned = (long)GCHandle.ToIntPtr(GCHandle.Alloc(new byte[4], GCHandleType.Pinned));
-        PinnedHandle.Pin(&pinned);
+        PinnedHandle.Free(&pinned);
         Assert.Equal(0L, *(long*)&pinned);
 
         ATL.NativeHandle native;

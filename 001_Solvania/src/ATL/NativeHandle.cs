@@ -12,7 +12,7 @@ namespace ATL
 
         public static unsafe void Free(NativeHandle* handle)
         {
-            Module1.hck(handle);
+            Module1.FreeNativeHandle(handle);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace msclr.interop
         {
             // The buffer is released whatever the disposing flag is, so the same path serves both
             // Dispose and the finalizer.
-            Module1.hcz(_ptr);
+            Module1.FreeAnsiString(_ptr);
             GC.KeepAlive(this);
         }
 
@@ -74,7 +74,7 @@ namespace msclr.interop
         {
             // The buffer is released whether this call comes from Dispose or from the finalizer,
             // because the flag is ignored.
-            hqd();
+            FreeBuffer();
         }
 
         public void Dispose()

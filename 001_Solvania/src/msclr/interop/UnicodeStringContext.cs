@@ -11,7 +11,7 @@ namespace msclr.interop
         /// <summary>
         /// Frees the UTF-16 buffer once; a second call finds the pointer cleared.
         /// </summary>
-        private void hqd()
+        private void FreeBuffer()
         {
             if (_ip != IntPtr.Zero)
             {

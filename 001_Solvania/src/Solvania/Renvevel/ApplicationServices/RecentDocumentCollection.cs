@@ -30,7 +30,7 @@ namespace Solvania.Renvevel.ApplicationServices
         private unsafe RecentDocumentReactor* m_pReactor;
         static private RecentDocumentCollection m_instance = null;
         private ObservableCollection<RecentDocument> m_observableCollection;
-        private unsafe std.mq* m_pMap;
+        private unsafe std.map* m_pMap;
 
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Solvania.Renvevel.ApplicationServices
         {
             m_observableCollection.Clear();
 
-            Module1.fbf((std.sb*)m_pMap);
+            Module1.ClearMap((std.tree*)m_pMap);
 
             RecentDocumentIterator it = new RecentDocumentIterator(UsePinnedItems);
             // The first MoveNext guards the do/while, so an empty source leaves the list empty.

@@ -15,7 +15,7 @@ namespace Solvania.Renvevel.ApplicationServices
             : base(list)
         {
             m_observableCollection = list;
-            m_pMap = (std.mq*)Marshal.AllocHGlobal(sizeof(std.mq));
+            m_pMap = (std.map*)Marshal.AllocHGlobal(sizeof(std.map));
             m_pMap->m_tree.m_entries = GCHandle.ToIntPtr(GCHandle.Alloc(new Dictionary<IntPtr, RecentDocument>()));
             m_pReactor = (RecentDocumentReactor*)Marshal.AllocHGlobal(sizeof(RecentDocumentReactor));
             m_pReactor->m_collection = GCHandle.ToIntPtr(GCHandle.Alloc(this));

@@ -1243,13 +1243,13 @@ namespace Solvania.Renvevel.EditorInput
 
             /// <summary>
             /// Runs when the awaiting code resumes. If gcedCmdCWasCancelled reports a cancelled
-            /// command, a fixed status is handed to Interop.ThrowExceptionForErrorStatus, so the
+            /// command, UserBreak is handed to Interop.ThrowExceptionForErrorStatus, so the
             /// await expression sees whatever that raises. Otherwise it returns with no value.
             /// </summary>
             public void GetResult()
             { 
                 if (Module1.gcedCmdCWasCancelled())
-                    Interop.ThrowExceptionForErrorStatus(180);
+                    Interop.ThrowExceptionForErrorStatus((int)ErrorStatus.UserBreak);
                 GC.KeepAlive(this);
             }
 

@@ -14,7 +14,7 @@ internal class WindowOnHandle : Window
     internal override unsafe CWnd* GetWnd()
     {
         global::System.IntPtr unmanagedObject = base.UnmanagedObject;
-        CWnd* result = Module1.hmg((HWND__*)(void*)unmanagedObject);
+        CWnd* result = Module1.WindowFromHandle((HWND__*)unmanagedObject);
         // Keeps this wrapper from being finalized until the native lookup with the raw handle has
         // returned.
         global::System.GC.KeepAlive(this);

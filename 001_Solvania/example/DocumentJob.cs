@@ -1,5 +1,5 @@
 /*
- * Jobs 2 and 9: take the host's current document, lock it, follow the commands typed at the
+ * Take the host's current document, lock it, follow the commands typed at the
  * host's command line through its events, run a callback in the application context, and reach
  * the long-transaction manager.
  */

@@ -1,5 +1,5 @@
 /*
- * Jobs 3 to 7: ask the user through the document's Editor for each kind of value, select the
+ * Ask the user through the document's Editor for each kind of value, select the
  * entities of a small drawing, work the view and command state, let the user interact while a
  * window is open, await a command run by the host, and follow the input-context events.
  */

@@ -1,5 +1,5 @@
 /*
- * Job 1: marshal a string through the Unicode and ANSI contexts, release pinned and native
+ * Marshal a string through the Unicode and ANSI contexts, release pinned and native
  * handles, and wrap a window handle.
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * Jobs 10 and 11: follow a publish that the host runs through the Publisher's events, and keep a
+ * Follow a publish that the host runs through the Publisher's events, and keep a
  * setting in a configuration section over a registry key.
  */
 using System;

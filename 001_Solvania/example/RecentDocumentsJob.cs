@@ -1,5 +1,5 @@
 /*
- * Job 8: the host's recent documents as RecentDocumentCollection.Instance, kept in step with what
+ * The host's recent documents as RecentDocumentCollection.Instance, kept in step with what
  * the host reports.
  */
 using System;

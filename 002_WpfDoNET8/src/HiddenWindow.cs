@@ -7,8 +7,6 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Controls;
-using wfc = System.Windows.Controls;
-using wfcp = System.Windows.Controls.Primitives;
 
 namespace WpfDoNET8
 {

@@ -17,8 +17,6 @@ using System.Threading;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using wfc = System.Windows.Controls;
-using wfcp = System.Windows.Controls.Primitives;
 using System;
 using System.Windows.Media.Animation;
 using System.Windows.Input;

@@ -176,8 +176,6 @@ namespace WpfDoNET8
             {
                 if (args.Length > 1)
                 {
-                    string argCMD = args[1];
-                    string arg = String.Join(" ", args);
                     bool bUninstall = args.Contains("Uninstall", StringComparer.OrdinalIgnoreCase);
                     if (bUninstall)
                     {
@@ -215,7 +213,6 @@ namespace WpfDoNET8
         {
             if (bDllSwitch)
             {
-                string assemblyLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 String setupPath = (String)Application.Current.Resources["SETUP_PATH"];
 
                 string path = setupPath + "\\Config.xaml";
@@ -373,7 +370,7 @@ namespace WpfDoNET8
             {
 
                 ResourceDictionary resourceDictionary = new ResourceDictionary();
-                resourceDictionary.Source = new Uri($"pack://application:,,,/res/{"tipDt"}.xaml", UriKind.RelativeOrAbsolute);
+                resourceDictionary.Source = new Uri("pack://application:,,,/res/tipDt.xaml", UriKind.RelativeOrAbsolute);
 
                 // 将资源字典中的数据转换为数组
                 if (resourceDictionary != null)
@@ -488,8 +485,7 @@ namespace WpfDoNET8
 
             if (bDllSwitch)
             {
-                int val = Business.GcadInstallError(hwnd);                
-                return val;
+                return Business.GcadInstallError(hwnd);
             }
             return 0;
         }
@@ -583,8 +579,7 @@ namespace WpfDoNET8
         /// </summary>
         public static string GetResourceString(int key)
         {
-            string val = (string)Application.Current.Resources[key];
-            return val;
+            return (string)Application.Current.Resources[key];
         }
 
         public static string GetResourceString(string key)

@@ -464,8 +464,8 @@ namespace WpfDoNET8 {
             Globals.InstallPath = (String)(App.Current.Resources["SETUP_PATH"]);
             // Only the exact string "1" turns a flag on; any other value or a missing key gives
             // false.
-            Globals.TianZheng = ((((String)(App.Current.Resources["Config_TZ_Check"])) == @"1") ? true : false);
-            Globals.VBA = ((((String)(App.Current.Resources["Config_VBA_Check"])) == @"1") ? true : false);
+            Globals.TianZheng = (String)App.Current.Resources["Config_TZ_Check"] == @"1";
+            Globals.VBA = (String)App.Current.Resources["Config_VBA_Check"] == @"1";
             //Message
             Globals.WM_TIP = 1246;
             Globals.WM_CLOSE = 1247;

@@ -97,7 +97,7 @@ namespace WpfDoNET8
                     break;
                 case SelType.Uninstall:
                     {
-                        string szInfo = (string)Business.GetResourceString("IDS_INSTALL_STRING14");
+                        string szInfo = Business.GetResourceString("IDS_INSTALL_STRING14");
                         // Only OK removes the install and exits without opening another window; any
                         // other result, such as closing the prompt, aborts.
                         TipRes res = Business.Tip(szInfo, TipType.Tip_Propt, this);
@@ -164,7 +164,7 @@ namespace WpfDoNET8
 
         public void Shutdown(object sender, RoutedEventArgs e)
         {
-            string szMsg = (string)Business.GetResourceString("IDS_INSTALL_STRING55");
+            string szMsg = Business.GetResourceString("IDS_INSTALL_STRING55");
             // Only OK ends the application; any other answer leaves this screen open.
             TipRes res = Business.Tip(szMsg, TipType.Tip_Propt, this);
             if (res == TipRes.clkOk)

@@ -29,12 +29,12 @@ namespace WpfDoNET8
             // stores false in Globals.TianZheng.
             if (tzHidden.Equals("1"))
             {
-                Feature1.IsChecked = ((string)Application.Current.Resources["Config_TZ_Check"] == "1") ? true : false;
-                Feature2.IsChecked = ((string)Application.Current.Resources["Config_VBA_Check"] == "1") ? true : false;
+                Feature1.IsChecked = (string)Application.Current.Resources["Config_TZ_Check"] == "1";
+                Feature2.IsChecked = (string)Application.Current.Resources["Config_VBA_Check"] == "1";
             }
             else
             {
-                Feature2.IsChecked = ((string)Application.Current.Resources["Config_VBA_Check"] == "1") ? true : false;
+                Feature2.IsChecked = (string)Application.Current.Resources["Config_VBA_Check"] == "1";
                 Feature1.Visibility = Visibility.Hidden;
                 TZ.Visibility = Visibility.Hidden;
             }
@@ -80,8 +80,8 @@ namespace WpfDoNET8
         {
             // Both checkboxes are read again because defaults set in the constructor raise no
             // Click, so the globals match the final state.
-            Globals.TianZheng = (Feature1.IsChecked == true) ? true : false;
-            Globals.VBA = (Feature2.IsChecked == true) ? true : false;
+            Globals.TianZheng = Feature1.IsChecked == true;
+            Globals.VBA = Feature2.IsChecked == true;
 
             Rect modifyScreen_LocationAndSize = this.RestoreBounds;
             InstallationScreen installationScreen = new InstallationScreen() { Left = modifyScreen_LocationAndSize.Left, Top = modifyScreen_LocationAndSize.Top };
@@ -92,12 +92,12 @@ namespace WpfDoNET8
         private void ClickTZ(object sender, RoutedEventArgs e)
         {
             // Keeps Globals in step on each click; Next writes the same values again.
-            Globals.TianZheng = (Feature1.IsChecked == true) ? true : false;
+            Globals.TianZheng = Feature1.IsChecked == true;
         }
 
         private void ClickVBA(object sender, RoutedEventArgs e)
         {
-            Globals.VBA = (Feature2.IsChecked == true) ? true : false;
+            Globals.VBA = Feature2.IsChecked == true;
         }
     }
 }

@@ -96,15 +96,15 @@ namespace WpfDoNET8
         /// </summary>
         public static void ReNameBelsavioReg(string oldKeyName, string newKeyName)
         {
-            using (RegistryKey gsotfReg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true))
+            using (RegistryKey softwareKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true))
             {
-                if (gsotfReg != null)
+                if (softwareKey != null)
                 {
-                    using (RegistryKey belsavioOld = gsotfReg.OpenSubKey(oldKeyName, true))
+                    using (RegistryKey belsavioOld = softwareKey.OpenSubKey(oldKeyName, true))
                     {
                         if (belsavioOld != null)
                         {
-                            using (RegistryKey belsavioNew = gsotfReg.CreateSubKey(newKeyName))
+                            using (RegistryKey belsavioNew = softwareKey.CreateSubKey(newKeyName))
                             {
                                 foreach (string valueName in belsavioOld.GetValueNames())
                                 {
@@ -119,7 +119,7 @@ namespace WpfDoNET8
                                 }
                                 // Deleting last means an exception while copying leaves the old
                                 // key in place.
-                                gsotfReg.DeleteSubKeyTree(oldKeyName);
+                                softwareKey.DeleteSubKeyTree(oldKeyName);
                             }
                         }
                     }
@@ -133,14 +133,14 @@ namespace WpfDoNET8
         }
 
         // 1. 加载外部 XAML 文件并显示
-        public static void LoadExternalXaml(string _xmalName)
+        public static void LoadExternalXaml(string xamlPath)
         {
             // A missing file is ignored, and a file whose root is not a Window shows nothing.
-            if (!File.Exists(_xmalName))
+            if (!File.Exists(xamlPath))
             {
                 return;
             }
-            using (FileStream fileStream = File.OpenRead(_xmalName))
+            using (FileStream fileStream = File.OpenRead(xamlPath))
             {
                 Window externalWnd = XamlReader.Load(fileStream) as Window;
                 // 确保资源中不包含重复的键
@@ -225,11 +225,11 @@ namespace WpfDoNET8
                 rs["Config_VBA_Check"] = Globals.VBA ? "1" : "0";
                 rs["SETUP_PATH"] = Application.Current.Resources["SETUP_PATH"];
 
-                string strJson = XamlWriter.Save(rs);
+                string strXaml = XamlWriter.Save(rs);
                 // XamlWriter output has no line breaks; adding one plus a tab after each closing
                 // string element puts each entry on its own line.
-                strJson = strJson.Replace("</sys:String>", "</sys:String>\r\n\t");
-                File.WriteAllText(path, strJson, System.Text.Encoding.UTF8);
+                strXaml = strXaml.Replace("</sys:String>", "</sys:String>\r\n\t");
+                File.WriteAllText(path, strXaml, System.Text.Encoding.UTF8);
                 string s = (String)Application.Current.Resources["SETUP_CLASSIC"];
                 // SETUP_CLASSIC must hold an integer string such as 1, or int.Parse throws before
                 // OnFinished runs.
@@ -263,8 +263,8 @@ namespace WpfDoNET8
                     {
                         continue;
                     }
-                    string assemblyLocation = process.MainModule.FileName;
-                    string directoryName = Path.GetDirectoryName(assemblyLocation);
+                    string processPath = process.MainModule.FileName;
+                    string directoryName = Path.GetDirectoryName(processPath);
                     string file = Path.Combine(directoryName, "Config.xaml");
                     if (File.Exists(file))
                     {

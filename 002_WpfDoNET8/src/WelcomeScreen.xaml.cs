@@ -226,12 +226,12 @@ namespace WpfDoNET8
                 // or maximized.
                 Rect rect = RestoreBounds;
 
-                InstallationScreen downloaderWindow = new InstallationScreen()
+                InstallationScreen installationScreen = new InstallationScreen()
                 {
                     Left = rect.Left,
                     Top = rect.Top
                 };
-                downloaderWindow.Show();
+                installationScreen.Show();
                 this.Close();
 
                 return;
@@ -270,14 +270,14 @@ namespace WpfDoNET8
                 // Publishes the final path as the SETUP_PATH resource before the next screen is
                 // created.
                 Application.Current.Resources["SETUP_PATH"] = Globals.InstallPath;
-                var downloaderWindow = new InstallationScreen()
+                var installationScreen = new InstallationScreen()
                 {
                     Left = rect.Left,
                     Top = rect.Top
                 };
                 // The next window is shown before this one closes, so a wizard window stays open
                 // throughout.
-                downloaderWindow.Show();
+                installationScreen.Show();
                 Close();
             }
             else

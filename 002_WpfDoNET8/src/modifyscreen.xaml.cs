@@ -23,11 +23,11 @@ namespace WpfDoNET8
         {
             InitializeComponent();
 
-            string tzHidden = (string)Application.Current.Resources["Config_TZ_Show"];
+            string tzShow = (string)Application.Current.Resources["Config_TZ_Show"];
             IsMaintenance = true;
             // A value of "1" shows the row; when it is hidden, Feature1 stays unchecked, so Next
             // stores false in Globals.TianZheng.
-            if (tzHidden.Equals("1"))
+            if (tzShow.Equals("1"))
             {
                 Feature1.IsChecked = (string)Application.Current.Resources["Config_TZ_Check"] == "1";
                 Feature2.IsChecked = (string)Application.Current.Resources["Config_VBA_Check"] == "1";

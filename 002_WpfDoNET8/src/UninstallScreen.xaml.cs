@@ -185,9 +185,8 @@ namespace WpfDoNET8
                     break;
                 case WM_USER_ERROR:
                     string errorMessage = Business.GetResourceString("IDS_INSTALL_STRING13");
-                    TipType tipType1 = TipType.Tip_Error;
-                    TipScreen tipScreen1 = new TipScreen(errorMessage, tipType1);
-                    tipScreen1.ShowDialog();
+                    TipScreen errorScreen = new TipScreen(errorMessage, TipType.Tip_Error);
+                    errorScreen.ShowDialog();
                     Application.Current.Shutdown();
                     handled = true;
                     break;
@@ -204,10 +203,9 @@ namespace WpfDoNET8
                 case 0x4CA:
                     // Same completion flow as WM_USER_FINISH; the hook already runs on the UI
                     // thread, so Dispatcher.Invoke runs the assignment at once.
-                    int progress2 = 100;
                     this.Dispatcher.Invoke(() =>
                     {
-                        this.progressBar.Value = progress2;
+                        this.progressBar.Value = 100;
                     });
                     UpdateProgressBarWidth();
                     handled = true;
@@ -249,7 +247,7 @@ namespace WpfDoNET8
         /// Created on the first deferral and reused; _finishPending and _finishPendingBounds hold
         /// the request it serves.
         /// </summary>
-        private DispatcherTimer? _finishPollTimer;
+        private DispatcherTimer _finishPollTimer;
         private bool _finishPending;
         private Rect _finishPendingBounds;
 

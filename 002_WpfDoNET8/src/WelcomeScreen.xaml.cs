@@ -290,11 +290,11 @@ namespace WpfDoNET8
         //选择安装路径弹窗
         private void SelPath(object sender, RoutedEventArgs e)
         {
-            var openFileDlg = new Microsoft.Win32.OpenFolderDialog();
-            bool result = (bool)openFileDlg.ShowDialog();
+            var openFolderDlg = new Microsoft.Win32.OpenFolderDialog();
+            bool result = (bool)openFolderDlg.ShowDialog();
             if (result)
             {
-                string path = openFileDlg.FolderName;
+                string path = openFolderDlg.FolderName;
                 // Strips surrounding spaces, then trailing dots, then trailing backslashes, so a
                 // drive root D:\ becomes D:.
                 path = path.Trim();//丢掉开头字符串的空格
